@@ -20,8 +20,8 @@ public class Bouncer : MonoBehaviour
         if (collisionInfo.collider.CompareTag("Player"))
         {
             active.SetActive(true);
-            // Switches the lit sprite off after a fixed second; timeActive is not used for this.
-            Invoke("SwitchOff", 1f);
+            // Switches the lit sprite off after timeActive seconds.
+            Invoke("SwitchOff", timeActive);
             bouncerAudioSource.PlayOneShot(bouncerAudioSource.clip);
             Rigidbody rb = collisionInfo.collider.GetComponent<Rigidbody>();
             var dir = rb.transform.position - transform.position;

@@ -1,0 +1,4 @@
+namespace CyneVik.Labirinth
+{
+    public enum GameState { MainMenu, SelectLevel, Playing, Pause, Finish, RateUs, Config }
+}
