@@ -59,9 +59,9 @@ public static class Host
         return WithSound<T>(go, clip);
     }
 
-    static void Ball(GameObject level, float x, float y)
+    static void Ball(GameObject level)
     {
-        var ball = Make("Ball", level, x, y);
+        var ball = Make("Ball", level);
         ball.tag = "Player";
         ball.layer = PlayerLayer;
         ball.AddComponent<Rigidbody>();
@@ -73,7 +73,7 @@ public static class Host
     static LevelData Level(int number, params float[] targetTimes)
     {
         var level = Make("Level" + number);
-        Ball(level, 0, 0);
+        Ball(level);
         return new LevelData { prefab = level, targetTimes = targetTimes };
     }
 
@@ -150,14 +150,12 @@ public static class Host
         BuildPieces(levels[0].prefab);
         var lm = Make("LevelManager").AddComponent<LevelManager>();
         lm.levelDatas = levels;
-        lm.selectLevelItems = levels.Select((l, i) =>
-        {
-            var item = Label("Item" + (i + 1), gm.selectLevelPanel).gameObject;
-            return item.AddComponent<Button>();
-        }).ToArray();
-        var sm = WithSound<SoundManager>(Make("SoundManager"), "none");
-        sm.clickSound = new AudioClip { name = "click" };
-        sm.finishSound = new AudioClip { name = "finish" };
+        lm.selectLevelItems = levels.Select((l, i) => Label("Item" + (i + 1), gm.selectLevelPanel).gameObject.AddComponent<Button>()).ToArray();
+        var sm = Make("SoundManager");
+        sm.AddComponent<AudioSource>();
+        var sounds = sm.AddComponent<SoundManager>();
+        sounds.clickSound = new AudioClip { name = "click" };
+        sounds.finishSound = new AudioClip { name = "finish" };
         Make("GameConstructor").AddComponent<GameConstructor>().testMode = testMode;
         Make("CheatcodeManager").AddComponent<CheatcodeManager>();
 
