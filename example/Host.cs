@@ -190,7 +190,7 @@ public static class Host
             {
                 var button = Find(words[1]).GetComponent<Button>();
                 if (button && button.interactable) button.onClick.Invoke();
-                else Console.WriteLine(words[1] + " is no button to click here");
+                else Console.WriteLine(words[1] + " can't be clicked");
             }
             else if (words[0] == "move")
                 FirstBall().position = new Vector3(Number(words[1]), Number(words[2]));
