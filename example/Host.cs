@@ -13,7 +13,7 @@ using CyneVik.GameConstructor;
 
 public static class Host
 {
-    public const float FrameTime = 0.02f;
+    const float FrameTime = 0.02f;
     const int PlayerLayer = 8;
     static List<GameObject> built;
     static GameplayManager gm;
@@ -51,11 +51,9 @@ public static class Host
         return go.AddComponent<T>();
     }
 
-    static T Trigger<T>(GameObject go, string clip, float size = 1) where T : Component
+    static T Trigger<T>(GameObject go, string clip) where T : Component
     {
-        var box = go.AddComponent<BoxCollider>();
-        box.isTrigger = true;
-        box.size = new Vector3(size, size, size);
+        go.AddComponent<BoxCollider>().isTrigger = true;
         return WithSound<T>(go, clip);
     }
 
