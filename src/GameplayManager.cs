@@ -97,7 +97,10 @@ public class GameplayManager : Singleton<GameplayManager>
                     ResumeGameButton();
                     break;
                 case GameState.RateUs:
-                    ResumeGameButton();
+                    if (selectLevelPanel.activeSelf)
+                        closeRateUsButton.onClick.Invoke();
+                    else
+                        ResumeGameButton();
                     break;
             }
         }

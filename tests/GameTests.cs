@@ -79,6 +79,8 @@ public class GameTests
         Assert.Equal(GameState.Playing, Gm.gameState);
         Run("OpenRateUsPanel", "Escape");
         Assert.Equal(GameState.Playing, Gm.gameState);
+        Run("OpenSelectLevelPanel", "OpenRateUsPanel", "Escape");
+        Assert.Equal(GameState.SelectLevel, Gm.gameState);
     }
 
     [Fact]
@@ -352,6 +354,9 @@ public class GameTests
         Start();
         var vertices = Host.Mesh(Find("Title"));
         Assert.All(vertices, v => Assert.Equal(v.position.y == 0 ? 0 : 255, v.color.r));
+        var flat = vertices.Select(v => new UIVertex { position = new Vector3(v.position.x, 0), color = Color.white }).ToList();
+        Find("Title").GetComponent<Gradient>().ModifyVertices(flat);
+        Assert.All(flat, v => Assert.Equal(255, v.color.a));
     }
 
     [Fact]

@@ -59,7 +59,7 @@ namespace UnityEngine.UI
                     bottomY = y;
             }
 
-            // When every vertex shares one y, height is zero and the lerp factor divides by zero.
+            // When every vertex shares one y, height is zero and every vertex takes bottomColor.
             float height = topY - bottomY;
 
             for (int i = 0; i < count; i++)
@@ -67,7 +67,7 @@ namespace UnityEngine.UI
                 UIVertex vertex = vertexList[i];
                 // The factor runs 0 at the lowest vertex to 1 at the highest, e.g. bottomY 0, topY
                 // 40, y 10 gives a quarter of the way toward topColor.
-                vertex.color = (Color)vertex.color * Color.Lerp(bottomColor, topColor, (vertex.position.y - bottomY) / height);
+                vertex.color = (Color)vertex.color * Color.Lerp(bottomColor, topColor, height > 0 ? (vertex.position.y - bottomY) / height : 0);
                 vertexList[i] = vertex;
             }
         }
