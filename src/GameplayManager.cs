@@ -134,10 +134,10 @@ public class GameplayManager : Singleton<GameplayManager>
         gameState = GameState.Pause;
         pausePanel.SetActive(true);
 
-        PlayerSoundController[] allCounds = FindObjectsOfType<PlayerSoundController>();
-        for (int i = 0; i < allCounds.Length; i++)
+        PlayerSoundController[] allSounds = FindObjectsOfType<PlayerSoundController>();
+        for (int i = 0; i < allSounds.Length; i++)
         {
-            allCounds[i].MuteAll();
+            allSounds[i].MuteAll();
         }
         backgroundCanvas.SetActive(false);
         configPanel.SetActive(false);
@@ -240,7 +240,7 @@ public class GameplayManager : Singleton<GameplayManager>
     public void UpdateCountPlayer()
     {
         GameObject[] playerObjects = GameObject.FindGameObjectsWithTag("Player");
-        GameplayManager.Instance.totalPlayerOnField = playerObjects.Length;
+        totalPlayerOnField = playerObjects.Length;
     }
 
     public void OpenRateUsPanel(bool fromGame = false)
@@ -310,7 +310,7 @@ public class GameplayManager : Singleton<GameplayManager>
 
         // Shows the button for the saved mode each time the menu opens.
         controllType = (ControllerType)PlayerPrefsX.GetInt("controllerTypePlayer", 0);
-        if ((int)controllType == 0)
+        if (controllType == ControllerType.Joystick)
         {
             joystickVisual.gameObject.SetActive(true);
             joysticGameObject.SetActive(true);
@@ -342,7 +342,7 @@ public class GameplayManager : Singleton<GameplayManager>
     {
         // After a finish the saved level index appears to point one past the finished level, so it
         // is stepped back to replay the finished one; the last level is left as is.
-        if(gameState.Equals(GameState.Finish))
+        if(gameState == GameState.Finish)
         {
             int selectedLevelIndex = PlayerPrefsX.GetInt("selectedLevel");
             if (selectedLevelIndex != LevelManager.Instance.levelDatas.Length - 1)
@@ -362,10 +362,10 @@ public class GameplayManager : Singleton<GameplayManager>
     public void ResumeGameButton()
     {
         Time.timeScale = 1;
-        PlayerSoundController[] allCounds = FindObjectsOfType<PlayerSoundController>();
-        for (int i = 0; i < allCounds.Length; i++)
+        PlayerSoundController[] allSounds = FindObjectsOfType<PlayerSoundController>();
+        for (int i = 0; i < allSounds.Length; i++)
         {
-            allCounds[i].UnmuteAll();
+            allSounds[i].UnmuteAll();
         }
         pausePanel.SetActive(false);
         rateUsPanel.SetActive(false);
