@@ -100,7 +100,7 @@ public class ButtonDoor : MonoBehaviour
             for (int i = 0; i < door.Length; i++)
             {
                 // Skips unassigned door slots so the editor lines do not throw on a missing entry.
-                if ((!door[i] == false))
+                if (door[i])
                 {
                     Gizmos.DrawLine(transform.position, door[i].transform.position);
                 }

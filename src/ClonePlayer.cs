@@ -27,15 +27,15 @@ public class ClonePlayer : MonoBehaviour {
 		if (other.CompareTag ("Player") && canUse) {
 			clonePlayerAudioSource.PlayOneShot (clonePlayerAudioSource.clip);
 			for (int i = 0; i < countClones; i++) {
-				GameObject playerClone = Instantiate (other.gameObject) as GameObject;
+				GameObject playerClone = Instantiate (other.gameObject);
 				// Clones share the original's parent and local position and keep its checkpoint,
 				// so they respawn at the same place.
 				playerClone.transform.SetParent (other.transform.parent, false);
 				playerClone.transform.localPosition = other.transform.localPosition;
 				playerClone.GetComponent<PlayerController>().checkpointPos = other.GetComponent<PlayerController>().checkpointPos;
-                // The shared player count rises per clone so it stays in step with balls on the
-                // field.
-                GameplayManager.Instance.totalPlayerOnField++;
+				// The shared player count rises per clone so it stays in step with balls on the
+				// field.
+				GameplayManager.Instance.totalPlayerOnField++;
 			}
 			passive.SetActive (false);
 			active.SetActive (true);
@@ -48,7 +48,7 @@ public class ClonePlayer : MonoBehaviour {
 	{
 		yield return new WaitForSeconds (timeWorkAgain);
 		canUse = true;
-		passive.SetActive (active);
+		passive.SetActive (true);
 		active.SetActive (false);
 	}
 
