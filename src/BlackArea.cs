@@ -29,7 +29,7 @@ public class BlackArea : MonoBehaviour
     {
         if (GameplayManager.Instance.gameState == GameState.Playing)
         {
-            Collider[] hitColliders = Physics.OverlapBox(transform.position, (gravityArea / 2), Quaternion.identity, playerMask);
+            Collider[] hitColliders = Physics.OverlapBox(transform.position, gravityArea / 2, Quaternion.identity, playerMask);
 
             if (hitColliders.Length > 0)
             {
@@ -44,12 +44,12 @@ public class BlackArea : MonoBehaviour
                         // Pull grows as the ball nears the centre, e.g. range 800, attitude 0.6,
                         // distance 2 gives about 667 before the direction and frame scaling; a
                         // distance of zero divides by zero.
-                        float gravValue = Mathf.Abs(maxGravity - minGravity) * (1 / (gravityAttitude)) * ((1 / dist));
-                        rb.AddForce((dir * gravValue) * Time.deltaTime);
+                        float gravValue = Mathf.Abs(maxGravity - minGravity) * (1 / gravityAttitude) * (1 / dist);
+                        rb.AddForce(dir * gravValue * Time.deltaTime);
                         // A ball inside the inner bounds starts its death animation while it keeps
                         // being pulled.
                         if (deathAreaBounds.Contains(rb.transform.position))
-                            StartCoroutine(playerController.DeadAnimation(this.transform.position));
+                            StartCoroutine(playerController.DeadAnimation(transform.position));
                     }
                 }
             }

@@ -31,8 +31,8 @@ public class Dent : MonoBehaviour
                         // E.g. range 400, radius 0.65, distance 0.5 gives about 1231 before
                         // direction and frame scaling; a ball at the exact centre gives division
                         // by zero.
-                        float gravValue = Mathf.Abs(maxGravity - minGravity) * (1 / (radiusGravity)) * ((1 / dist));
-                        rb.AddForce((dir * gravValue) * Time.deltaTime);
+                        float gravValue = Mathf.Abs(maxGravity - minGravity) * (1 / radiusGravity) * (1 / dist);
+                        rb.AddForce(dir * gravValue * Time.deltaTime);
                     }
                 }
             }

@@ -149,9 +149,9 @@ namespace UnityEngine.UI
 
             // Doubling capacity up front keeps the Add calls in the loop from reallocating the
             // list repeatedly.
-            var neededCpacity = verts.Count * 2;
-            if (verts.Capacity < neededCpacity)
-                verts.Capacity = neededCpacity;
+            var neededCapacity = verts.Count * 2;
+            if (verts.Capacity < neededCapacity)
+                verts.Capacity = neededCapacity;
 
             for (int i = start; i < end; ++i)
             {
@@ -165,7 +165,7 @@ namespace UnityEngine.UI
                 var newColor = color;
 
                 if (m_UseGraphicAlpha)
-                    newColor.a = (byte)((newColor.a * verts[i].color.a) / 255);
+                    newColor.a = (byte)(newColor.a * verts[i].color.a / 255);
 
                 vt.color = newColor;
                 verts[i] = vt;
@@ -199,7 +199,7 @@ namespace UnityEngine.UI
             float scale = 1.0f;
             if (text && text.resizeTextForBestFit)
             {
-                scale = ((float)text.cachedTextGenerator.fontSizeUsedForBestFit / ((float)text.resizeTextMaxSize - 1));
+                scale = (float)text.cachedTextGenerator.fontSizeUsedForBestFit / (text.resizeTextMaxSize - 1);
             }
             float x = effectDistance.x*scale;
             float y = effectDistance.y*scale;
