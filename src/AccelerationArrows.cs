@@ -1,13 +1,13 @@
 using UnityEngine;
 
+/// <summary>
+/// Plays a sound once on entry and pushes the ball along the arrows' down axis every physics
+/// step it stays inside.
+/// </summary>
 public class AccelerationArrows : MonoBehaviour
 {
     public float AccelForce = 10f;
 
-    /// <summary>
-    /// Plays a sound once on entry and pushes the ball along the arrows' down axis every physics
-    /// step it stays inside.
-    /// </summary>
     private AudioSource accelAudioSource;
 
     void Start()
